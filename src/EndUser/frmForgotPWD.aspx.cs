@@ -223,7 +223,7 @@ namespace LORVETRO.EndUserDetails
 				string strMailSubject = ConfigManager.FORGOTPWD_MAIL_SUBJECT.ToString().Trim();
 				string strAttachmentPath = Server.MapPath("Attachments");
 
-				string strErrMessage = String.Empty;
+				string strErrMessage = CommonMethods.SendMail(strMailAddress, strUserEmailAddress, strMailSubject, sbMailBody.ToString());
 				if(strErrMessage.Trim() != "")
 				{
 					tdMesg.InnerHtml = "<font color='red'>Email-Id provided is not valid</font>";

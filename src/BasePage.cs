@@ -1,0 +1,6 @@
+namespace LORVETRO.iNetNet
+{
+	public class BasePage : System.Web.UI.Page
+	{
+	}
+}
