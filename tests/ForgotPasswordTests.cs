@@ -79,6 +79,17 @@ namespace Security.Tests
 		}
 
 		[Fact]
+		public void FailedUpdateMailsNothing()
+		{
+			string[] arrOldMails = Directory.GetFiles(strMailDir);
+			Sql("CREATE TRIGGER trgFailUpdate BEFORE UPDATE ON tblUser FOR EACH ROW SIGNAL SQLSTATE '45000'");
+			string strPage = Submit("TESTUSER1", "2", "Blue Lagoon");
+			Sql("DROP TRIGGER trgFailUpdate");
+			Assert.Contains("Your password could not be reset", strPage);
+			Assert.Empty(Directory.GetFiles(strMailDir).Except(arrOldMails));
+		}
+
+		[Fact]
 		public void WrongAnswerChangesNothing()
 		{
 			string strPassword = Sql("SELECT sPassword FROM tblUser WHERE sUserId = 'TESTUSER1'");

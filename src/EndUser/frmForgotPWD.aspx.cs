@@ -147,6 +147,7 @@ namespace LORVETRO.EndUserDetails
 							if(iUpdateErrNum != 0)
 							{
 								LogWriter.WriteLog("EndUser/frmForgotPWD.aspx", "btnSubmit_Click", strUpdateErrMsg.Trim());
+								tdMesg.InnerHtml = "<font color='red'>Your password could not be reset, please try again later</font>";
 							}
 							dbfetchUpdate.CloseConnection();
 
@@ -186,8 +187,11 @@ namespace LORVETRO.EndUserDetails
 								strMobile = Convert.ToString(dtNewTable.Rows[0]["sMobile"]).Trim();
 							}
 
-							SendMailToUser(strClientID, strPassword, strEmailID, Name, Address1, Address2, Pin, City, 
-								Telephone, Fax, strGroupID, strFName, strLName, strMobile);
+							if(iUpdateErrNum == 0)
+							{
+								SendMailToUser(strClientID, strPassword, strEmailID, Name, Address1, Address2, Pin, City, 
+									Telephone, Fax, strGroupID, strFName, strLName, strMobile);
+							}
 						}
 						else
 						{							
