@@ -217,7 +217,7 @@ namespace LORVETRO.EndUserDetails
 		{
 			try
 			{
-				string strMailAddress = ConfigManager.FORGORPWD_FROM_MAILADDR.ToString().Trim();
+				string strMailAddress = ConfigManager.FORGOTPWD_FROM_MAILADDR.ToString().Trim();
 				StringBuilder sbMailBody = MailBody(strClientID, strPassword, strName, strAddress1, strAddress2, strPin, strCity, strTelephone, strFax);
 				if(strEmailID.Trim() == "")
 				{
