@@ -217,15 +217,14 @@ namespace LORVETRO.EndUserDetails
 		{
 			try
 			{
-				string strMailAddress = ConfigManager.FORGOTPWD_FROM_MAILADDR.ToString().Trim();
+				string strMailAddress = ConfigManager.FORGOTPWD_FROM_MAILADDR.Trim();
 				StringBuilder sbMailBody = MailBody(strClientID, strPassword, strName, strAddress1, strAddress2, strPin, strCity, strTelephone, strFax);
 				if(strEmailID.Trim() == "")
 				{
 					LogWriter.WriteLog("EndUser/frmForgotPWD.aspx", "SendMailToUser", " Email-Id of the User[" + strClientID.Trim() + "] is either improper or it is blank.");
 				}
 				string strUserEmailAddress = strEmailID.Trim();
-				string strMailSubject = ConfigManager.FORGOTPWD_MAIL_SUBJECT.ToString().Trim();
-				string strAttachmentPath = Server.MapPath("Attachments");
+				string strMailSubject = ConfigManager.FORGOTPWD_MAIL_SUBJECT.Trim();
 
 				string strErrMessage = CommonMethods.SendMail(strMailAddress, strUserEmailAddress, strMailSubject, sbMailBody.ToString());
 				if(strErrMessage.Trim() != "")
